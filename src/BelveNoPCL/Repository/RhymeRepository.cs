@@ -11,7 +11,7 @@ namespace BelveNo.Repository
 {
 	public class RhymeRepository : IRhymeRepository
 	{
-		private const string baseAPIURL = "http://api.lyricsquotes.example/api/";
+		private static string baseAPIURL => Environment.GetEnvironmentVariable("RHYME_API_URL") ?? "http://api.lyricsquotes.example/api/";
 		private const string artistURL = "http://api.lyricsquotes.example/api/artists/getartists";
 
 		private List<Quote> _quotes = new List<Quote>();
@@ -189,7 +189,7 @@ namespace BelveNo.Repository
 			try
 			{
 				searchTerm = searchTerm.Trim();
-				var response = await _httpClient.GetAsync("http://api.lyricsquotes.example/api//SearchAPI/find"
+				var response = await _httpClient.GetAsync(baseAPIURL + "/SearchAPI/find"
 					+ "?searchTerm=" + Uri.EscapeDataString(searchTerm) + "&searchType=all&wordLink=false&filter=" + explicitLyrics.ToString()
 				);
 				return Newtonsoft.Json.JsonConvert.DeserializeObject<List<SearchResult>>(await response.Content.ReadAsStringAsync());
