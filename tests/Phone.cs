@@ -14,7 +14,7 @@ namespace BelveNo.Tests
     public sealed class Phone : IDisposable
     {
         // What's new is dated tomorrow, which is always in the week the app asks for.
-        public static readonly string Api = Serve(Data()).Url;
+        public static readonly string Api = Serve().Url;
         public static readonly string EmptyApi = Serve(new JObject { ["artists"] = new JArray(), ["albums"] = new JArray(), ["quotes"] = new JArray() }).Url;
         public static readonly string Tomorrow = DateTime.Today.AddDays(1).ToString("M/dd/yyyy");
 
@@ -36,6 +36,7 @@ namespace BelveNo.Tests
         public string Do(string line)
         {
             process.StandardInput.WriteLine(line);
+            process.StandardOutput.ReadLine();
             return Screen = Read();
         }
 
@@ -55,8 +56,9 @@ namespace BelveNo.Tests
             process.Dispose();
         }
 
-        public static (string Url, HttpListener Listener) Serve(JObject data)
+        public static (string Url, HttpListener Listener) Serve(JObject data = null)
         {
+            data = data ?? Data();
             var file = Path.GetTempFileName();
             File.WriteAllText(file, data.ToString());
             var probe = new TcpListener(IPAddress.Loopback, 0);

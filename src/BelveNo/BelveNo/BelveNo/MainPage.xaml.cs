@@ -149,7 +149,7 @@ namespace BelveNo
                         BarTextColor = (Color)Application.Current.Resources["textColor"]
                     };
                     break;
-                case "QuoteCarouselPage":
+                case "QuotesCarouselPage":
                     Detail = new NavigationPage(new QuotesCarouselPage())
                     {
                         BarBackgroundColor = (Color)Application.Current.Resources["navBackgroundColor"],
