@@ -35,8 +35,11 @@ namespace BelveNo.Tests
             using (var phone = new Phone())
             {
                 phone.Do("menu");
-                phone.Do("explicit");
                 phone.Do("tap QUOTES");
+                Assert.Contains("Page 2 of 7\n\"Quote 03", phone.Do("swipe"));
+                phone.Do("menu");
+                phone.Do("explicit");
+                Assert.Contains("Page 1 of 7\n\"Quote 01", phone.Do("menu"));
                 Assert.Contains("Page 2 of 7\n\"Quote 02", phone.Do("swipe"));
             }
             using (var phone = new Phone(Phone.EmptyApi))

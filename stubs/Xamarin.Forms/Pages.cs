@@ -34,12 +34,8 @@ namespace Xamarin.Forms
             }
         }
 
-        // host: the app starts, goes to sleep, or resumes.
+        // host: the app starts.
         public void SendStart() => OnStart();
-
-        public void SendSleep() => OnSleep();
-
-        public void SendResume() => OnResume();
 
         protected virtual void OnStart()
         {
