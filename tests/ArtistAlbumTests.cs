@@ -58,7 +58,7 @@ namespace BelveNo.Tests
                 phone.Do("menu");
                 phone.Do("tap ALBUMS");
                 var album = phone.Do("tap Album 02");
-                Assert.Contains("Toolbar: Explore - Artist 02 | Share | Comments\nALBUM 02\n<Artist 02>\nRelease Date : 03/03/2001\n", album);
+                Assert.Contains("Toolbar: Explore - Artist 02 | Share | Comments\nALBUM 02\n<Artist 02>\nRelease Date : " + new DateTime(2001, 3, 3).ToString("MM/dd/yyyy") + "\n", album);
                 Assert.Contains("OPENED mailto:support@brasanor.example", phone.Do("tap Comments"));
                 Assert.Contains("ARTIST 02", phone.Do("tap Explore - Artist 02"));
                 phone.Do("back");
