@@ -12,7 +12,7 @@ namespace BelveNo.Tests
                 Assert.DoesNotContain("Quote 02", phone.Screen);
                 phone.Do("menu");
                 phone.Do("explicit");
-                Assert.Contains("- Quote 01 | " + Phone.Tomorrow + "\n- Quote 02 | " + Phone.Tomorrow, phone.Do("menu"));
+                Assert.Contains("- Quote 01 | " + Phone.ThisWeek + "\n- Quote 02 | " + Phone.ThisWeek, phone.Do("menu"));
             }
         }
 

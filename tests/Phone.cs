@@ -13,17 +13,20 @@ namespace BelveNo.Tests
 {
     public sealed class Phone : IDisposable
     {
-        // What's new is dated tomorrow, which is always in the week the app asks for.
+        // What's new is dated at midnight starting this week (Sunday), the first moment of the week the app asks for.
+        public static readonly DateTime WeekStart = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+        public static readonly string ThisWeek = WeekStart.ToString("M/dd/yyyy");
         public static readonly string Api = Serve().Url;
         public static readonly string EmptyApi = Serve(new JObject { ["artists"] = new JArray(), ["albums"] = new JArray(), ["quotes"] = new JArray() }).Url;
-        public static readonly string Tomorrow = DateTime.Today.AddDays(1).ToString("M/dd/yyyy");
 
         readonly Process process;
 
-        public Phone(string api = null)
+        public Phone(string api = null, string culture = null)
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Phone.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
             start.Environment["RHYME_API_URL"] = api ?? Api;
+            if (culture != null)
+                start.Environment["LC_ALL"] = culture;
             process = Process.Start(start);
             Splash = Read();
             Screen = Read();
@@ -69,10 +72,10 @@ namespace BelveNo.Tests
         }
 
         // 33 artists and 33 albums (lists page by 30); only artist 1 and album 1 have images, for the lists' headers.
-        // Quotes 1 to 10 by artist 1 on album 2 of artist 2; 2 and 9 explicit, 3 with no explanation; 1 and 2 new this week.
-        static JObject Data()
+        // Quotes 1 to 10 by artist 1 on album 2 of artist 2; 2 and 9 explicit, 3 with no explanation; 1 to 3 new this week.
+        public static JObject Data()
         {
-            string Day(bool thisWeek) => thisWeek ? "today+1" : "2001-03-03T00:00:00";
+            string Day(bool thisWeek) => thisWeek ? WeekStart.ToString("s") : "2001-03-03T00:00:00";
             var artists = Enumerable.Range(1, 33).Select(i => new JObject
             {
                 ["ArtistId"] = i, ["Name"] = $"Artist {i:00}", ["Image"] = i == 1 ? "a.jpg" : "", ["RealName"] = $"Real {i:00}", ["Location"] = "Town",
@@ -87,7 +90,7 @@ namespace BelveNo.Tests
             {
                 ["QuoteId"] = i, ["Text"] = $"Quote {i:00}", ["FormattedText"] = $"Quote {i:00}<br/>line two", ["Explanation"] = i == 3 ? "" : $"Explained {i:00}",
                 ["Explicit"] = i == 2 || i == 9, ["ArtistId"] = 1, ["ArtistName"] = "Artist 01", ["TrackId"] = i, ["TrackName"] = $"Track {i:00}",
-                ["AlbumId"] = 2, ["AlbumName"] = "Album 02", ["AlbumArtistId"] = 2, ["AlbumArtistName"] = "Artist 02", ["DateCreated"] = Day(i <= 2)
+                ["AlbumId"] = 2, ["AlbumName"] = "Album 02", ["AlbumArtistId"] = 2, ["AlbumArtistName"] = "Artist 02", ["DateCreated"] = Day(i <= 3)
             }).ToList();
             quotes[0]["Timestamp"] = "0:42";
             quotes[0]["RhymeScheme"] = "A<br/>A";

@@ -4,7 +4,7 @@ namespace BelveNo.Tests
 {
     public class WhatsNewTests
     {
-        static readonly string T = Phone.Tomorrow;
+        static readonly string T = Phone.ThisWeek;
 
         [Fact]
         public void ListsThisWeekInEachTabAndSwitchesToTheMonth()
@@ -26,6 +26,13 @@ namespace BelveNo.Tests
                 phone.Do("back");
                 Assert.StartsWith("== QUOTES ==", phone.Do("tap ALL QUOTES"));
             }
+        }
+
+        [Fact]
+        public void ListsThisWeekOnAPhoneWithAnotherCalendar()
+        {
+            using (var phone = new Phone(culture: "th_TH.UTF-8"))
+                Assert.Contains("Quotes Added This Week\n- Quote 01 | ", phone.Screen);
         }
 
         [Fact]

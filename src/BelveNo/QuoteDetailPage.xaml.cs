@@ -77,7 +77,10 @@ namespace BelveNo
 				UpdateToolbar();
 			}
 			catch(Exception)
-			{ }
+			{
+				loader.IsRunning = false;
+				await DisplayAlert("Error", "Quote could not be loaded. Please check your internet connection.", "OK");
+			}
 		}
 
 		void UpdateToolbar()
@@ -297,7 +300,7 @@ namespace BelveNo
 			{
 				Title = "Quote sent from Rhyme 4 Rhyme",
 				Text = "\"" + _quote.Text + "\" - " + _quote.Artist.Name,
-				Url = "http://www.quotes.example/Quotes/" + _quote.Artist.Name.Replace(" ", "_") + "/" + _quote.Text.Replace(" ", "_")
+				Url = "http://www.quotes.example/Quotes/" + Uri.EscapeDataString(_quote.Artist.Name.Replace(" ", "_")) + "/" + Uri.EscapeDataString(_quote.Text.Replace(" ", "_"))
 			};
 
 			var shareOption = new ShareOptions

@@ -21,6 +21,7 @@ namespace BelveNo {
 
         public WhatsNewPage(string timeframe = "Week") {
             InitializeComponent();
+            _timeFrame = timeframe;
 
             Application.Current.Properties["currentPage"] = "WhatsNewPage";
 
@@ -39,7 +40,7 @@ namespace BelveNo {
 
             timeFrame.Command = new Command(TimeFrame_Clicked);
             timeFrame.Priority = 0;
-            timeFrame.Text = "View Month";
+            timeFrame.Text = _timeFrame.ToLower() == "week" ? "View Month" : "View Week";
             timeFrame.AutomationId = "WhatsNewTimeFrame";
             ToolbarItems.Add(timeFrame);
 

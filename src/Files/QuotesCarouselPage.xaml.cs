@@ -79,6 +79,7 @@ namespace BelveNo
                     quotes = quotes.Concat(newQuotes).ToList();
                     BuildQuoteCarousel();
                     pageCnt++;
+                    loading = false;
                 }
             }
             else
@@ -98,7 +99,7 @@ namespace BelveNo
             {
                 scrolledIndex = currentScrollIndex;
 
-                if (moreQuotes)
+                if (moreQuotes && !loading)
                 {
                     LoadQuotes(pageCnt, pageResult);
                 }

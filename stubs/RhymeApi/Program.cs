@@ -88,7 +88,7 @@ namespace RhymeApi
         {
             int Number(string key) => int.Parse(query(key));
             bool Flag(string key) => bool.Parse(query(key));
-            DateTime Date(string key) => DateTime.Parse(query(key), CultureInfo.CurrentCulture);
+            DateTime Date(string key) => DateTime.Parse(query(key), CultureInfo.InvariantCulture);
             IEnumerable<JObject> Page(IEnumerable<JObject> items) => items.Skip((Number("page") - 1) * Number("resultsperpage")).Take(Number("resultsperpage"));
             bool Between(JObject item, string field) => item[field]?.Type == JTokenType.Date && (DateTime)item[field] >= Date("start") && (DateTime)item[field] <= Date("end");
             bool DayBetween(JObject item, string field) => item[field]?.Type == JTokenType.Date && DayOfYearBetween((DateTime)item[field], Date("start"), Date("end"));

@@ -106,6 +106,8 @@ namespace BelveNo
                 if(albums.Count > 0)
                 {
                     List<Album> newAlbums = albums.FindAll(delegate (Album a) { return (a.Image != null && a.Image != ""); });
+                    if (newAlbums.Count == 0)
+                        newAlbums = albums;
                     Analytics.TrackEvent(albums.Count + " albums returned");
                     Random r = new Random();
                     int rInt = r.Next(newAlbums.Count);

@@ -104,6 +104,8 @@ namespace BelveNo
                     {
                         return a.Image != null && a.Image != "";
                     });
+                    if (artistWithImage.Count == 0)
+                        artistWithImage = artists;
 
                     // get a random artist
                     Random rnd = new Random();

@@ -94,6 +94,7 @@ namespace BelveNo
 
             AlbumsListView.ItemTemplate = dt;
 
+            AlbumsListView.ItemSelected -= ListView_ItemSelected;
             AlbumsListView.ItemSelected += ListView_ItemSelected;
 
             if (albums.Count == 0)

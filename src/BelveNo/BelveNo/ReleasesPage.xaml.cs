@@ -96,6 +96,7 @@ namespace BelveNo
                 };
             });
             AlbumsListView.ItemTemplate = dataTemplate;
+            AlbumsListView.ItemSelected -= ListView_ItemSelected;
             AlbumsListView.ItemSelected += ListView_ItemSelected;
 
             if (albumList.Count == 0)

@@ -10,17 +10,17 @@ namespace BelveNo.Utilities {
             DateTime currentTime = DateTime.Now;
             DateTime firstDayOfTheMonth = new DateTime(currentTime.Year, currentTime.Month, 1);
             firstDayOfTheMonth = firstDayOfTheMonth.AddMonths(1);
-            return firstDayOfTheMonth.AddDays(-1);
+            return firstDayOfTheMonth.AddSeconds(-1);
         }
         public static DateTime WeekStart() {
             DateTime now = DateTime.Now;
             DateTime currentTime = DateTime.Now;
-            return currentTime.AddDays(-(int)DateTime.Now.DayOfWeek);
+            return currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
         }
         public static DateTime WeekEnd() {
             DateTime now = DateTime.Now;
             DateTime currentTime = DateTime.Now;
-            currentTime = currentTime.AddDays(-(int)DateTime.Now.DayOfWeek);
+            currentTime = currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
             currentTime = currentTime.AddDays(7);            
             return currentTime.AddSeconds(-1);
         }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using BelveNo.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -207,7 +208,7 @@ namespace BelveNo.Repository
 			{ 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/quotes/NewQuotes" + "?start=" + start + "&end=" + end + "&allowEmptyExplanation=false");
+				var response = await _httpClient.GetAsync(baseAPIURL + "/quotes/NewQuotes" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)) + "&allowEmptyExplanation=false");
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -225,7 +226,7 @@ namespace BelveNo.Repository
 				return null;
 			}
 		}
-			return _quotes.Where(q=>q.DateCreated >= start && q.DateCreated <= end).OrderBy(q=>q.DateCreated).ToList();
+			return _quotes.Where(q=>q.DateCreated >= start && q.DateCreated <= end && !string.IsNullOrEmpty(q.Explanation)).OrderBy(q=>q.DateCreated).ToList();
 		}
 		public async Task<List<Album>> NewAlbums(DateTime start, DateTime end)
 		{
@@ -233,7 +234,7 @@ namespace BelveNo.Repository
 			{ 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/NewAlbums" + "?start=" + start + "&end=" + end);
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/NewAlbums" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -266,7 +267,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/Anniversaries" + "?start=" + start + "&end=" + end);
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/Anniversaries" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -301,7 +302,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/AlbumsReleasing" + "?start=" + start + "&end=" + end);
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/AlbumsReleasing" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -328,7 +329,7 @@ namespace BelveNo.Repository
 			if (!_allArtistsLoaded) { 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/NewArtists" + "?start=" + start + "&end=" + end);
+				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/NewArtists" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -361,7 +362,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/Birthdays" + "?start=" + start + "&end=" + end);
+				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/Birthdays" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -401,7 +402,7 @@ namespace BelveNo.Repository
 				{
 					var result = _serializer.Deserialize<List<Quote>>(jsonReader);
 							CacheQuotes(result);
-							if (result.Count < pageResults)
+							if (result.Count < pageResults && explictLyrics)
 								_allQuotesLoaded = true;
 					return result;
 				}
@@ -412,7 +413,7 @@ namespace BelveNo.Repository
 			return null;
 		}
 		}
-			return _quotes.OrderBy(q=>q.SalesHtml).Skip( ( (pageNumber-1) * pageResults) ).Take(pageResults).ToList();
+			return _quotes.Where(q=>explictLyrics || !q.Explicit).OrderBy(q=>q.QuoteId).Skip( ( (pageNumber-1) * pageResults) ).Take(pageResults).ToList();
 		}
 		public async Task<List<Quote>> GetQuotesByArtistId(int artistId)
 		{

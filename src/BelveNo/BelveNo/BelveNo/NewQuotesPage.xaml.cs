@@ -80,6 +80,11 @@ namespace BelveNo
             {
                 lblNoResults.IsVisible = false;
             }
+            else
+            {
+                lblNoResults.Text = "No quotes added this " + timeFrame.ToLower() + ".";
+                lblNoResults.IsVisible = true;
+            }
 
             QuotesListView.ItemsSource = quotes;
 
@@ -115,6 +120,7 @@ namespace BelveNo
 
             QuotesListView.ItemTemplate = dataTemplate;
 
+            QuotesListView.ItemSelected -= ListView_ItemSelected;
             QuotesListView.ItemSelected += ListView_ItemSelected;
 
             loader.IsEnabled = false;

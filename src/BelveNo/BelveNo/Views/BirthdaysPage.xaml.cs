@@ -97,6 +97,7 @@ namespace BelveNo
             });
 
             BirthdaysListView.ItemTemplate = artistTemplate;
+            BirthdaysListView.ItemSelected -= ListView_ItemSelected;
             BirthdaysListView.ItemSelected += ListView_ItemSelected;
 
             if (artists.Count == 0) {

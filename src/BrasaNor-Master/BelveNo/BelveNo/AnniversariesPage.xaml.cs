@@ -95,6 +95,7 @@ namespace BelveNo
             AlbumsListView.ItemTemplate = itemTemplate;
 
             //event handler for when a user selects a list item
+            AlbumsListView.ItemSelected -= ListView_ItemSelected;
             AlbumsListView.ItemSelected += ListView_ItemSelected;
 
             if (anniversaries.Count == 0)

@@ -92,6 +92,7 @@ namespace BelveNo
 
 			ArtistsListView.ItemTemplate = dataTemplate;
 
+			ArtistsListView.ItemSelected -= ListView_ItemSelected;
 			ArtistsListView.ItemSelected += ListView_ItemSelected;
 
 			if(newArtists.Count == 0)

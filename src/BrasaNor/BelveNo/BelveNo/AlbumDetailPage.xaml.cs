@@ -226,6 +226,8 @@ namespace BelveNo
             }
             catch (Exception q)
             {
+                loader.IsRunning = false;
+                DisplayAlert("Error", "Album could not be loaded. Please check your internet connection.", "OK");
             }
 
         }
@@ -235,6 +237,9 @@ namespace BelveNo
         #region functions
         void Share_Clicked()
         {
+            if (_album == null)
+                return;
+
             Analytics.TrackEvent("Album share opened : " + _album.AlbumId);
 
             if (!CrossShare.IsSupported)
@@ -244,7 +249,7 @@ namespace BelveNo
             {
                 Title = "Album info sent from Rhyme 4 Rhyme",
                 Text = this._album.Title + " by " + this._album.Artist.Name,
-                Url = "http://www.brasanor.example/Albums/" + this._album.Artist.Name.Replace(" ", "_") + "/" + this._album.Title.Replace(" ", "_")
+                Url = "http://www.brasanor.example/Albums/" + Uri.EscapeDataString(this._album.Artist.Name.Replace(" ", "_")) + "/" + Uri.EscapeDataString(this._album.Title.Replace(" ", "_"))
             }, new ShareOptions
             {
                 ChooserTitle = "Share Quote",
@@ -259,7 +264,7 @@ namespace BelveNo
 
         void Issue_Clicked()
         {
-            Analytics.TrackEvent("Album issue opened : " + _album.AlbumId);
+            Analytics.TrackEvent("Album issue opened : " + _album?.AlbumId);
 
             Device.OpenUri(new Uri("mailto:support@brasanor.example"));
         }

@@ -86,6 +86,11 @@ namespace BelveNo
 
                 BuildUI();
             }
+            else
+            {
+                loader.IsRunning = false;
+                await DisplayAlert("Error", "Artist could not be loaded. Please check your internet connection.", "OK");
+            }
         }
 
         private void BuildUI()
@@ -313,6 +318,8 @@ namespace BelveNo
             }
             catch (Exception)
             {
+                loader.IsRunning = false;
+                DisplayAlert("Error", "Artist could not be loaded. Please check your internet connection.", "OK");
             }
         }
 
@@ -327,7 +334,7 @@ namespace BelveNo
             ShareMessage message = new ShareMessage();
             message.Title = "Artist sent from Rhyme 4 Rhyme";
             message.Text = _artistVM.Name;
-            message.Url = @"http://www.lyrics-site.example/Artists/" + _artistVM.Name.Replace(" ", "_");
+            message.Url = @"http://www.lyrics-site.example/Artists/" + Uri.EscapeDataString(_artistVM.Name.Replace(" ", "_"));
 
             ShareOptions options = new ShareOptions();
             options.ChooserTitle = "Share Quote";
