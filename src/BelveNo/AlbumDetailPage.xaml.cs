@@ -16,7 +16,7 @@ namespace BelveNo
     {
         #region global variables
         RhymeDataService _rhymeDataService;
-        Models.Album _album;
+        Album _album;
         StackLayout stackMain;
         ActivityIndicator loader;
         bool loaded;
@@ -58,8 +58,6 @@ namespace BelveNo
             //track current page for offline mode
             Application.Current.Properties["currentPage"] = "";
             Application.Current.Properties["currentPageId"] = 0;
-
-            double height1 = Application.Current.MainPage.Height; //for tablet change
 
             #region modifiedOnToolbarItems
             ToolbarItem shareButton = new ToolbarItem();

@@ -45,8 +45,6 @@ namespace BelveNo
 
             Application.Current.Properties["currentPageId"] = artist.ArtistId;
 
-            double height = Application.Current.MainPage.Height;
-
             scroller = new ScrollView();
 
             scroller.Padding = 0;

@@ -13,12 +13,10 @@ namespace BelveNo.Utilities {
             return firstDayOfTheMonth.AddSeconds(-1);
         }
         public static DateTime WeekStart() {
-            DateTime now = DateTime.Now;
             DateTime currentTime = DateTime.Now;
             return currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
         }
         public static DateTime WeekEnd() {
-            DateTime now = DateTime.Now;
             DateTime currentTime = DateTime.Now;
             currentTime = currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
             currentTime = currentTime.AddDays(7);            
