@@ -278,7 +278,7 @@ namespace BelveNo
 
                 ToolbarItem share = new ToolbarItem();
 
-                if (Device.RuntimePlatform == "UWP")
+                if (Device.RuntimePlatform == Device.UWP)
                 {
                     share.Order = ToolbarItemOrder.Secondary;
                 }

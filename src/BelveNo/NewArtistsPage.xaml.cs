@@ -66,7 +66,7 @@ namespace BelveNo
 			DataTemplate dataTemplate = new DataTemplate(() =>
 			{
 				Grid grid = new Grid();
-				if (Device.RuntimePlatform != "iOS")
+				if (Device.RuntimePlatform != Device.iOS)
 				{
 					grid.Padding = new Thickness(0, 7);
 				}

@@ -95,7 +95,7 @@ namespace BelveNo
             var dataTemplate = new DataTemplate(() =>
             {
                 var grid = new Grid();
-                if (Device.RuntimePlatform != "iOS")
+                if (Device.RuntimePlatform != Device.iOS)
                 {
                     grid.Padding = new Thickness(0,5);
                 }

@@ -25,13 +25,13 @@ namespace BelveNo {
 
             Application.Current.Properties["currentPage"] = "WhatsNewPage";
 
-            if(Device.RuntimePlatform == "UWP"){
+            if(Device.RuntimePlatform == Device.UWP){
                 this.BarTextColor = (Color)Application.Current.Resources["White"];
             }
 
             AddTabs();
 
-            if (Device.RuntimePlatform == "UWP") {
+            if (Device.RuntimePlatform == Device.UWP) {
                 timeFrame.Order = ToolbarItemOrder.Secondary;
             }
             else {
