@@ -50,7 +50,7 @@ namespace BelveNo
             
             
 
-            ToolbarItem tbStats = new ToolbarItem
+            ToolbarItem reportIssue = new ToolbarItem
             {
                 Order = ToolbarItemOrder.Secondary,
                 Command = new Command(Issue_Clicked),
@@ -58,7 +58,7 @@ namespace BelveNo
                 Text = "Comments",
                 AutomationId = "AlbumListIssue"
             };
-            ToolbarItems.Add(tbStats);
+            ToolbarItems.Add(reportIssue);
         } 
 
         private async void LoadAlbums(int pageNum, int pageResult)
@@ -105,13 +105,13 @@ namespace BelveNo
             {
                 if(albums.Count > 0)
                 {
-                    List<Album> newAlbums = albums.FindAll(delegate (Album a) { return (a.Image != null && a.Image != ""); });
-                    if (newAlbums.Count == 0)
-                        newAlbums = albums;
+                    List<Album> albumsWithImage = albums.FindAll(delegate (Album a) { return (a.Image != null && a.Image != ""); });
+                    if (albumsWithImage.Count == 0)
+                        albumsWithImage = albums;
                     Analytics.TrackEvent(albums.Count + " albums returned");
                     Random r = new Random();
-                    int rInt = r.Next(newAlbums.Count);
-                    var randomAlbum = newAlbums[rInt];
+                    int rInt = r.Next(albumsWithImage.Count);
+                    var randomAlbum = albumsWithImage[rInt];
                     if (randomAlbum.ReleaseDate != null)
                     {
                         try

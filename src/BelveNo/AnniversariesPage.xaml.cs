@@ -70,7 +70,7 @@ namespace BelveNo
                 {
                     TextColor = (Color)Application.Current.Resources["Orange"]
                 };
-                var name = new Label
+                var releaseDate = new Label
                 {
                     TextColor = (Color)Application.Current.Resources["White"]
                 };
@@ -78,12 +78,12 @@ namespace BelveNo
                 //use data binding to tell the text label where to pull the title and content from
                 album.SetBinding(Label.TextProperty, "Title");
 
-                name.SetBinding(Label.TextProperty, new Binding("ReleaseDate", stringFormat: "{0:M/dd/yyyy}"));
+                releaseDate.SetBinding(Label.TextProperty, new Binding("ReleaseDate", stringFormat: "{0:M/dd/yyyy}"));
 
                 //add the labels to a stack, and add the stack to the first column of the main grid
                 var stack = new StackLayout();
                 stack.Children.Add(album);
-                stack.Children.Add(name);
+                stack.Children.Add(releaseDate);
                 mainGrid.Children.Add(stack, 0, 0);
 
                 //bind the cell's view to the base grid

@@ -369,10 +369,10 @@ namespace BelveNo
             if (item == null)
                 return;
 
-            var quoteetailPage = new QuoteDetailPage(item, false);
-            quoteetailPage.Title = "QUOTE";
+            var quoteDetailPage = new QuoteDetailPage(item, false);
+            quoteDetailPage.Title = "QUOTE";
 
-            await Navigation.PushAsync(quoteetailPage);
+            await Navigation.PushAsync(quoteDetailPage);
 
             // Manually deselect item.
             quoteListView.SelectedItem = null;

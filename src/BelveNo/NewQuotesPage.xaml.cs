@@ -140,12 +140,12 @@ namespace BelveNo
 
         async void Quotes_Clicked()
         {
-            var quoteDetailPage = new QuotesCarouselPage()
+            var quotesCarouselPage = new QuotesCarouselPage()
             {
                 Title = "QUOTES"
             };
 
-            await Navigation.PushAsync(quoteDetailPage);
+            await Navigation.PushAsync(quotesCarouselPage);
         }
 
         async void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)

@@ -144,8 +144,8 @@ namespace BelveNo
 
                 itemSelected = true;
 
-                var playlistDetailspage = new AlbumDetailPage(item);
-                await Navigation.PushAsync(playlistDetailspage);
+                var albumDetailPage = new AlbumDetailPage(item);
+                await Navigation.PushAsync(albumDetailPage);
 
                 itemSelected = false;
                 AlbumsListView.SelectedItem = null;
