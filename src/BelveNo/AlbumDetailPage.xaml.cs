@@ -59,7 +59,7 @@ namespace BelveNo
             Application.Current.Properties["currentPage"] = "";
             Application.Current.Properties["currentPageId"] = 0;
 
-            #region modifiedOnToolbarItems
+            #region toolbarItems
             ToolbarItem shareButton = new ToolbarItem();
 
             if (Device.RuntimePlatform == Device.UWP)
@@ -81,7 +81,7 @@ namespace BelveNo
             ToolbarItem issueButton = new ToolbarItem();
 
             issueButton.Order = ToolbarItemOrder.Secondary;
-            //Ordercollapse necessary so that the issue comes after the share
+            //Order necessary so that the issue comes after the share
             issueButton.Command = new Command(Issue_Clicked);
             issueButton.Priority = 2;
             issueButton.Text = "Comments";
