@@ -202,13 +202,17 @@ namespace BelveNo.Repository
 		}
 		#endregion
 		#region New
+		private static string QueryDate(DateTime date)
+		{
+			return Uri.EscapeDataString(date.ToString(CultureInfo.InvariantCulture));
+		}
 		public async Task<List<Quote>> NewQuotes(DateTime start, DateTime end)
 		{
 			if (!_allQuotesLoaded)
 			{ 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/quotes/NewQuotes" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)) + "&allowEmptyExplanation=false");
+				var response = await _httpClient.GetAsync(baseAPIURL + "/quotes/NewQuotes" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end) + "&allowEmptyExplanation=false");
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -234,7 +238,7 @@ namespace BelveNo.Repository
 			{ 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/NewAlbums" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/NewAlbums" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -267,7 +271,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/Anniversaries" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/Anniversaries" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -302,7 +306,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/AlbumsReleasing" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
+				var response = await _httpClient.GetAsync(baseAPIURL + "/albums/AlbumsReleasing" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -329,7 +333,7 @@ namespace BelveNo.Repository
 			if (!_allArtistsLoaded) { 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/NewArtists" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
+				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/NewArtists" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
@@ -362,7 +366,7 @@ namespace BelveNo.Repository
 
 			try
 			{
-				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/Birthdays" + "?start=" + Uri.EscapeDataString(start.ToString(CultureInfo.InvariantCulture)) + "&end=" + Uri.EscapeDataString(end.ToString(CultureInfo.InvariantCulture)));
+				var response = await _httpClient.GetAsync(baseAPIURL + "/artists/Birthdays" + "?start=" + QueryDate(start) + "&end=" + QueryDate(end));
 				response.EnsureSuccessStatusCode();
 				using (var content = await response.Content.ReadAsStreamAsync())
 				{
