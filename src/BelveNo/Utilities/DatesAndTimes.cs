@@ -17,10 +17,7 @@ namespace BelveNo.Utilities {
             return currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
         }
         public static DateTime WeekEnd() {
-            DateTime currentTime = DateTime.Now;
-            currentTime = currentTime.Date.AddDays(-(int)DateTime.Now.DayOfWeek);
-            currentTime = currentTime.AddDays(7);            
-            return currentTime.AddSeconds(-1);
+            return WeekStart().AddDays(7).AddSeconds(-1);
         }
     }
 }
