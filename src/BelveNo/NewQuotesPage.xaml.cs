@@ -56,24 +56,16 @@ namespace BelveNo
                 quotes = await rhymeDataService.NewQuotes(DatesAndTimes.MonthStart(), DatesAndTimes.MonthEnd());
             }
 
-            if (quotes.Count == 0)
+            if ((bool)Application.Current.Properties["explicitLyrics"] == false)
             {
-                lblNoResults.Text = "No quotes added this " + timeFrame.ToLower() + ".";
-                lblNoResults.IsVisible = true;
-            }
-            else
-            {
-                if ((bool)Application.Current.Properties["explicitLyrics"] == false)
+                var quotesToKeep = new List<Quote>();
+                foreach (var quote in quotes)
                 {
-                    var quotesToKeep = new List<Quote>();
-                    foreach (var quote in quotes)
-                    {
-                        if (!quote.Explicit)
-                            quotesToKeep.Add(quote);
-                    }
-
-                    quotes = quotesToKeep;
+                    if (!quote.Explicit)
+                        quotesToKeep.Add(quote);
                 }
+
+                quotes = quotesToKeep;
             }
 
             if (quotes.Count > 0)
